@@ -50,7 +50,7 @@ namespace DrateNor.TaggingContacts.ViewModels
         public void Refresh()
         {
             // do it asynchronously
-            Helper.DoAsync(delegate()
+            Utilities.Helper.DoAsync(delegate()
             {
                 // refresh both
                 if (DesignerProperties.IsInDesignTool == false)

@@ -1,4 +1,7 @@
+using System.Linq;
 using System.Windows;
+using System.Windows.Navigation;
+using Microsoft.Phone.Shell;
 
 namespace DrateNor.TaggingContacts.ViewModels
 {
@@ -11,6 +14,16 @@ namespace DrateNor.TaggingContacts.ViewModels
         public static AllContacts ContactsViewModel { get; private set; }
 
         public static AllTags TagsViewModel { get; private set; }
+
+        public static NavigationService NavigationService { get; set; }
+
+        /// <summary>
+        /// The pinned tile of this contact: its address carries "?id=" and exactly this id.
+        /// </summary>
+        public static ShellTile GetTile(int id)
+        {
+            return ShellTile.ActiveTiles.FirstOrDefault(tile => tile.NavigationUri.ToString().Contains("?id=" + id + "&"));
+        }
 
         /// <summary>
         /// Both view models are read from application resources by key; a missing key or a wrong

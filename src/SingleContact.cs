@@ -9,10 +9,8 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Microsoft.Devices;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.UserData;
-using ShellTileBackgroundSample;
 using DrateNor.TaggingContacts.Models;
 using DrateNor.TaggingContacts.Utilities;
 using System.Threading;
@@ -70,7 +68,7 @@ namespace DrateNor.TaggingContacts.ViewModels
         void contacts_SearchCompleted(object sender, ContactsSearchEventArgs e)
         {
             var id = (int)e.State;
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
                 Contact = e.Results.SingleOrDefault(c => c.GetHashCode() == id),
                 () =>
                 {
@@ -94,7 +92,7 @@ namespace DrateNor.TaggingContacts.ViewModels
         void contacts_SearchAllCompleted(object sender, ContactsSearchEventArgs e)
         {
             var id = (int)e.State;
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
                 Contact = e.Results.SingleOrDefault(c => c.GetHashCode() == id),
                 () =>
                 {
@@ -107,7 +105,7 @@ namespace DrateNor.TaggingContacts.ViewModels
                     {
                         // The contact is gone from the address book, so its tile is removed, the
                         // user is told, and the app returns to the main page.
-                        Helper.DoAsync(() =>
+                        Utilities.Helper.DoAsync(() =>
                         {
                             var tile = Helper.GetTile(id);
                             if (tile != null)
@@ -127,7 +125,7 @@ namespace DrateNor.TaggingContacts.ViewModels
         /// </summary>
         public void LoadAllInfoAsync()
         {
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
                 {
                     LoadPhoneNumbersAsync();
                     Thread.Sleep(20);
@@ -142,6 +140,7 @@ namespace DrateNor.TaggingContacts.ViewModels
                                 LoadTagsAsync();
                             }
                         };
+                    LoadTagsAsync();
                     Thread.Sleep(20);
                 });
         }
@@ -161,7 +160,7 @@ namespace DrateNor.TaggingContacts.ViewModels
                                 var bmp = new WriteableBitmap(173, 173);
                                 bmp.SetSource(stream);
                                 LargePhoto = bmp;
-                                Helper.DoAsync(() =>
+                                Utilities.Helper.DoAsync(() =>
                                 {
                                     Thread.Sleep(1000);
                                     using (var file = IsolatedStorageFile.GetUserStoreForApplication())
@@ -279,7 +278,7 @@ namespace DrateNor.TaggingContacts.ViewModels
             {
                 return;
             }
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
                 {
                     using (var db = new Database())
                     {
@@ -304,7 +303,7 @@ namespace DrateNor.TaggingContacts.ViewModels
 
         private void LoadPhoneNumbersAsync()
         {
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
                 {
                     var list = new List<ContactProperty>();
                     foreach (var item in contact.PhoneNumbers)
@@ -323,7 +322,7 @@ namespace DrateNor.TaggingContacts.ViewModels
 
         private void LoadOtherInfoAsync()
         {
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
                 {
                     var list = new List<ContactMultiValueProperty>();
                     var companies = new List<string>();
@@ -404,7 +403,7 @@ namespace DrateNor.TaggingContacts.ViewModels
         
         private void LoadOtherCommunicationInfoAsync()
         {
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
             {
                 var list = new List<ContactProperty>();
                 foreach (var item in contact.PhoneNumbers)
@@ -607,7 +606,7 @@ namespace DrateNor.TaggingContacts.ViewModels
                 }
                 else
                 {
-                    Helper.DoAsync(() => Tile.Delete());
+                    Utilities.Helper.DoAsync(() => Tile.Delete());
                     MessageBox.Show(Strings.RecreateTile);
                 }
             }
@@ -622,7 +621,7 @@ namespace DrateNor.TaggingContacts.ViewModels
 
         private void RefreshTagsTextAsync()
         {
-            Helper.DoAsync(() =>
+            Utilities.Helper.DoAsync(() =>
                 {
                     string tagsText = string.Empty;
                     foreach (var tag in Tags)
