@@ -81,7 +81,7 @@ namespace DrateNor.TaggingContacts.Tests
         protected static void WaitFor(Func<bool> condition)
         {
             var clock = Stopwatch.StartNew();
-            while (!Ui.Invoke(() => { try { return condition(); } catch (NullReferenceException) { return false; } }))
+            while (!Ui.Invoke(condition))
             {
                 Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "timed out waiting");
                 Thread.Sleep(50);
