@@ -165,7 +165,7 @@ namespace System.Data.Linq
         {
             foreach (var entity in deletes)
             {
-                var id = KeyText(entity);
+                var id = Text(key, entity);
                 database.Elements(typeof(TEntity).Name).Where(e => (string)e.Attribute(key.Name) == id).Remove();
                 rows.Remove(entity);
             }
@@ -173,16 +173,16 @@ namespace System.Data.Linq
             {
                 database.Add(new XElement(typeof(TEntity).Name, columns
                     .Where(c => c.GetValue(entity) != null)
-                    .Select(c => new XAttribute(c.Name, TypeDescriptor.GetConverter(c.PropertyType).ConvertToInvariantString(c.GetValue(entity))))));
+                    .Select(c => new XAttribute(c.Name, Text(c, entity)))));
                 rows.Add(entity);
             }
             deletes.Clear();
             inserts.Clear();
         }
 
-        private static string KeyText(TEntity entity)
+        private static string Text(PropertyInfo column, TEntity entity)
         {
-            return TypeDescriptor.GetConverter(key.PropertyType).ConvertToInvariantString(key.GetValue(entity));
+            return TypeDescriptor.GetConverter(column.PropertyType).ConvertToInvariantString(column.GetValue(entity));
         }
 
         public Type ElementType { get { return typeof(TEntity); } }
