@@ -84,8 +84,8 @@ namespace DrateNor.TaggingContacts.ViewModels
         }
 
         /// <summary>
-        /// If tags are not ready yet, loading waits for IsReady to turn true. The handler stays
-        /// attached, so it runs again each time IsReady becomes true.
+        /// If tags are not ready yet, loading waits for IsReady to turn true. The handler then
+        /// removes itself, so it runs once.
         /// </summary>
         private void LoadTagsForContactsAsync()
         {
@@ -95,13 +95,18 @@ namespace DrateNor.TaggingContacts.ViewModels
             }
             else
             {
-                Helper.TagsViewModel.PropertyChanged += (object s1, PropertyChangedEventArgs e1) =>
+                PropertyChangedEventHandler handler = null;
+                handler = (object s1, PropertyChangedEventArgs e1) =>
                 {
                     if (e1.PropertyName == "IsReady" && Helper.TagsViewModel.IsReady)
                     {
+                        Helper.TagsViewModel.PropertyChanged -= handler;
                         LoadTagsForContactsAsync(25);
                     }
                 };
+                Helper.TagsViewModel.PropertyChanged += handler;
+                // IsReady may have turned true between the check above and the subscription.
+                handler(Helper.TagsViewModel, new PropertyChangedEventArgs("IsReady"));
             }
         }
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
 
 namespace DrateNor.TaggingContacts.ViewModels
 {
@@ -17,6 +19,12 @@ namespace DrateNor.TaggingContacts.ViewModels
         /// letters differently.
         /// </summary>
         public bool HasContacts { get { return Count > 0; } }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnCollectionChanged(e);
+            OnPropertyChanged(new PropertyChangedEventArgs("HasContacts"));
+        }
 
         public ContactGroup(char key, IEnumerable<SingleContact> items)
         {

@@ -121,7 +121,7 @@ namespace DrateNor.TaggingContacts.ViewModels
 
         /// <summary>
         /// Each loader starts its own background work. Tags are loaded once the shared
-        /// TagsViewModel reports IsReady.
+        /// TagsViewModel reports IsReady, and the handler then removes itself.
         /// </summary>
         public void LoadAllInfoAsync()
         {
@@ -133,14 +133,17 @@ namespace DrateNor.TaggingContacts.ViewModels
                     Thread.Sleep(20);
                     LoadOtherInfoAsync();
                     Thread.Sleep(20);
-                    Helper.TagsViewModel.PropertyChanged += (s1, e1) =>
+                    PropertyChangedEventHandler handler = null;
+                    handler = (s1, e1) =>
                         {
                             if (e1.PropertyName == "IsReady" && Helper.TagsViewModel.IsReady)
                             {
+                                Helper.TagsViewModel.PropertyChanged -= handler;
                                 LoadTagsAsync();
                             }
                         };
-                    LoadTagsAsync();
+                    Helper.TagsViewModel.PropertyChanged += handler;
+                    handler(Helper.TagsViewModel, new PropertyChangedEventArgs("IsReady"));
                     Thread.Sleep(20);
                 });
         }
@@ -163,16 +166,14 @@ namespace DrateNor.TaggingContacts.ViewModels
                                 Utilities.Helper.DoAsync(() =>
                                 {
                                     Thread.Sleep(1000);
-                                    using (var file = IsolatedStorageFile.GetUserStoreForApplication())
-                                    {
-                                        SavePhoto(file, bmp, LargePhotoPath, 173);
-                                        SavePhoto(file, bmp, SmallPhotoPath, 99);
-                                    }
                                 },
                                 () =>
                                 {
                                     using (var file = IsolatedStorageFile.GetUserStoreForApplication())
                                     {
+                                        // The bitmap is saved here, on the UI thread that owns it.
+                                        SavePhoto(file, bmp, LargePhotoPath, 173);
+                                        SavePhoto(file, bmp, SmallPhotoPath, 99);
                                         // After saving, the in-memory bitmap is replaced with the
                                         // JPEG read back from storage. LargePhotoLoaded is raised
                                         // after LargePhoto is set and before SmallPhoto is set.

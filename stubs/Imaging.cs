@@ -1,5 +1,6 @@
 // Stand-in for Silverlight's imaging on the phone (System.Windows.Media and .Imaging): bitmaps are
-// decoded, resized and encoded as JPEG through SixLabors.ImageSharp.
+// decoded, resized and encoded as JPEG through SixLabors.ImageSharp. As on the phone, a bitmap's
+// pixels are read on the UI thread alone.
 using System;
 using System.IO;
 using SixLabors.ImageSharp;
@@ -46,6 +47,10 @@ namespace System.Windows.Media.Imaging
     {
         public static void SaveJpeg(this WriteableBitmap bitmap, Stream targetStream, int targetWidth, int targetHeight, int orientation, int quality)
         {
+            if (!Deployment.Current.Dispatcher.CheckAccess())
+            {
+                throw new UnauthorizedAccessException("A bitmap is read off the UI thread.");
+            }
             using (var resized = bitmap.Image.Clone(x => x.Resize(targetWidth, targetHeight)))
             {
                 resized.SaveAsJpeg(targetStream, new JpegEncoder { Quality = quality });

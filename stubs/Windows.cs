@@ -85,10 +85,15 @@ namespace System.Windows.Threading
             queue.Add(action);
         }
 
+        public bool CheckAccess()
+        {
+            return Thread.CurrentThread == thread;
+        }
+
         /// <summary>For the host (the example and the tests): runs func on the UI thread and waits for its result.</summary>
         public T Invoke<T>(Func<T> func)
         {
-            if (Thread.CurrentThread == thread)
+            if (CheckAccess())
             {
                 return func();
             }
