@@ -46,15 +46,15 @@ namespace DrateNor.TaggingContacts.ViewModels
         {
             Utilities.Helper.DoAsync(() =>
             {
-                List<ContactGroup> k = new List<ContactGroup>();
-                k.Add(new ContactGroup('#'));
+                List<ContactGroup> newGroups = new List<ContactGroup>();
+                newGroups.Add(new ContactGroup('#'));
                 for (int i = (int)'a'; i <= (int)'z'; i++)
                 {
-                    k.Add(new ContactGroup((char)i));
+                    newGroups.Add(new ContactGroup((char)i));
                 }
                 // Together with '#' this brackets the letter groups a..z.
-                k.Add(new ContactGroup('◎'));
-                Groups = new ObservableCollection<ContactGroup>(k);
+                newGroups.Add(new ContactGroup('◎'));
+                Groups = new ObservableCollection<ContactGroup>(newGroups);
             });
 
             // The search runs only outside the designer.
@@ -129,8 +129,8 @@ namespace DrateNor.TaggingContacts.ViewModels
             bw.ProgressChanged += (object sender1, ProgressChangedEventArgs e1) =>
             {
                 SingleContact contact = e1.UserState as SingleContact;
-                char lk = PinYinLibrary.GetFirstChar(contact.Contact.DisplayName);
-                ContactGroup group = Groups.First((ContactGroup g) => g.Key == lk);
+                char key = PinYinLibrary.GetFirstChar(contact.Contact.DisplayName);
+                ContactGroup group = Groups.First((ContactGroup g) => g.Key == key);
                 group.Add(contact);                
             };
             bw.RunWorkerCompleted += (object sender1, RunWorkerCompletedEventArgs e1) =>

@@ -84,29 +84,29 @@ namespace DrateNor.TaggingContacts.ViewModels
         {
             // The text match is exact and case-sensitive, so "Work" and "work" become two tags
             // even though IndexedText is lowered.
-            var s = (from t in Tags where t.Tag.Content == content select t).FirstOrDefault();
-            if (s == null)
+            var tag = (from t in Tags where t.Tag.Content == content select t).FirstOrDefault();
+            if (tag == null)
             {
                 // A new tag is saved to the database before it joins Tags, so a failing
                 // SubmitChanges leaves the list unchanged.
-                s = new SingleTag(new Tag());
-                s.Tag.Id = Guid.NewGuid();
-                s.Tag.Content = content;
-                s.IndexedText = content.ToLower();
-                s.Usage = 1;
+                tag = new SingleTag(new Tag());
+                tag.Tag.Id = Guid.NewGuid();
+                tag.Tag.Content = content;
+                tag.IndexedText = content.ToLower();
+                tag.Usage = 1;
 
                 using (Database db = Database.DatabaseContext)
                 {
-                    db.Tags.InsertOnSubmit(s.Tag);
+                    db.Tags.InsertOnSubmit(tag.Tag);
                     db.SubmitChanges();
                 }
 
                 // Add raises CollectionChanged on the calling thread, so callers bound to Tags
                 // should call this from the UI thread.
-                Tags.Add(s);
+                Tags.Add(tag);
             }
 
-            return s;
+            return tag;
         }
     }
 }

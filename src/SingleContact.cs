@@ -614,10 +614,10 @@ namespace DrateNor.TaggingContacts.ViewModels
 
             // The tile opens the contact page with the id and the escaped display name. The (id,
             // displayName) constructor searches with this pair when the tile is tapped.
-            var uri11 = new Uri("/Views;component/Pages/Contact.xaml?id=" + Id + "&name=" + Uri.EscapeDataString(Contact.DisplayName), UriKind.Relative);
+            var uri = new Uri("/Views;component/Pages/Contact.xaml?id=" + Id + "&name=" + Uri.EscapeDataString(Contact.DisplayName), UriKind.Relative);
 
 
-            ShellTile.Create(uri11, tileData);
+            ShellTile.Create(uri, tileData);
         }
 
         private void RefreshTagsTextAsync()
