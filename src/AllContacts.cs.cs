@@ -48,7 +48,7 @@ namespace DrateNor.TaggingContacts.ViewModels
             {
                 List<ContactGroup> newGroups = new List<ContactGroup>();
                 newGroups.Add(new ContactGroup('#'));
-                for (int i = (int)'a'; i <= (int)'z'; i++)
+                for (int i = 'a'; i <= 'z'; i++)
                 {
                     newGroups.Add(new ContactGroup((char)i));
                 }
@@ -61,7 +61,7 @@ namespace DrateNor.TaggingContacts.ViewModels
             if (!DesignerProperties.IsInDesignTool)
             {
                 Microsoft.Phone.UserData.Contacts contactManager = new Microsoft.Phone.UserData.Contacts();
-                contactManager.SearchCompleted += new EventHandler<Microsoft.Phone.UserData.ContactsSearchEventArgs>(contacts_SearchCompleted);
+                contactManager.SearchCompleted += contacts_SearchCompleted;
                 contactManager.SearchAsync(string.Empty, Microsoft.Phone.UserData.FilterKind.None, null);
             }
         }
@@ -74,7 +74,6 @@ namespace DrateNor.TaggingContacts.ViewModels
             {
                 PinYinLibrary.Init();
                 Contacts = new ObservableCollection<SingleContact>(e.Results.Select((Microsoft.Phone.UserData.Contact contact) => new SingleContact(contact)));
-                return;
             }, () =>
             {
                 GenerateGroupsAsync();
